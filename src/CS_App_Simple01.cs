@@ -48,9 +48,6 @@ namespace CS_App_Simple01
 			AddMenuItem("act-ui://com.act/application/menu/tools/Test", "BizCard", new CommandHandler(this.Acquire));
 			AddMenuItem("act-ui://com.act/application/menu/tools/Test1", "BizCard Setting", new CommandHandler(this.SetDlg));
 			ActApp.ActFramework.Database.BeforeDatabaseLock +=new Act.Framework.Database.DatabaseLockHandler(this.BeforeDatabaseLock);
-
-			RemoveMenuItem("act-ui://com.act/application/menu/tools/Test");
-			RemoveMenuItem("act-ui://com.act/application/menu/tools/Test1");
 		}
 
 		private void BeforeLogoff(object Sender, System.EventArgs e)
