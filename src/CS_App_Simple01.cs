@@ -184,7 +184,7 @@ namespace CS_App_Simple01
 				String path =""; 
 				String exe_path="";
 				path = (string) NewSoftKey.GetValue("Path"); 
-				exe_path= path + @"SmBizcard.exe"; 
+				exe_path= path + @"\SmBizcard.exe"; 
 				NewSoftKey.Close(); 
 				string lpcmdline = "\"" + exe_path + "\" ACQUIRE"; 
 			
