@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Act.UI;
 using Act.UI.Core;
 using Xunit;
@@ -10,10 +11,12 @@ public class BizCardPluginTests
 	private const string Tools = "act-ui://com.act/application/menu/tools";
 	private readonly ActApplication app = new ActApplication();
 	private readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
+	private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
 	public BizCardPluginTests()
 	{
-		Install.Main(new[] { bin });
+		File.Copy(Path.Combine(bin, "SmBizcard.exe"), Path.Combine(folder, "SmBizcard.exe"));
+		Install.Main(new[] { bin, folder });
 		IPlugin plugin = new CS_App_Simple01.BizCardPlugin();
 		plugin.OnLoad(app);
 	}
@@ -49,13 +52,43 @@ public class BizCardPluginTests
 	[Fact]
 	public void MissingIconStopsLogonBeforeItsToolbarButton()
 	{
-		string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 		File.Copy(Path.Combine(bin, "SmBizcard.ico"), Path.Combine(folder, "SmBizcard.ico"));
-		Install.Main(new[] { folder });
+		Install.Main(new[] { folder, folder });
 
 		Assert.Throws<FileNotFoundException>(() => app.Logon());
 		Assert.Equal(new[] { "BizCard", "BizCard Setting" }, Menu.Select(item => item.Caption));
 		Assert.True(app.Click(Menu[1]));
 		Assert.Equal(new[] { "BizCard" }, Toolbar.Select(button => button.Caption));
+	}
+
+	[Fact]
+	public void ToolbarClicksStartTheScannerProgramWithTheirCommands()
+	{
+		app.Logon();
+
+		app.Click(Toolbar[0]);
+		Assert.Equal(new[] { "SmBizcard: ACQUIRE" }, Report(1));
+		app.Click(Toolbar[1]);
+		Assert.Equal(new[] { "SmBizcard: ACQUIRE", "SmBizcard: SHOWSET" }, Report(2));
+	}
+
+	[Fact]
+	public void ClickWithoutTheScannerProgram()
+	{
+		app.Logon();
+		File.Delete(Path.Combine(folder, "SmBizcard.exe"));
+		Assert.Throws<Exception>(() => app.Click(Toolbar[0]));
+
+		Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\NewSoft");
+		app.Click(Toolbar[0]);
+		app.Click(Toolbar[1]);
+	}
+
+	private string[] Report(int lines)
+	{
+		string log = Path.Combine(folder, "SmBizcard.log");
+		for (int wait = 0; wait < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < lines); wait++)
+			Thread.Sleep(100);
+		return File.ReadAllLines(log);
 	}
 }
