@@ -23,9 +23,9 @@ int CreateProcess(const char *application, char *commandLine, void *processAttri
 			p++;
 		if (!*p)
 			break;
-		char end = *p == '"' ? *p++ : ' ';
+		const char *stop = *p == '"' ? (p++, "\"") : " ";
 		argv[argc++] = p;
-		p += strcspn(p, end == '"' ? "\"" : " ");
+		p += strcspn(p, stop);
 		if (*p)
 			*p++ = 0;
 	}
