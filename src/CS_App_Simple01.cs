@@ -95,7 +95,7 @@ namespace CS_App_Simple01
 
 			// The command is registered under the same URN the menu and toolbar buttons carry, so
 			// both buttons run this handler. RemoveToolBarItem revokes it by that URN at logoff.
-			ActApp.RegisterCommand(urn,new CommandHandler(Handler.Invoke), Act.UI.RegisterType.Named);
+			ActApp.RegisterCommand(urn,Handler, Act.UI.RegisterType.Named);
 			
 			newparent2.AddSubItem(mybutton);
 
@@ -181,8 +181,8 @@ namespace CS_App_Simple01
 			NewSoftKey=Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NewSoft\Presto! BizCard 6",false);
 			if	(NewSoftKey!=null)
 			{
-				String path =""; 
-				String exe_path="";
+				String path;
+				String exe_path;
 				path = (string) NewSoftKey.GetValue("Path"); 
 				exe_path= path + @"\SmBizcard.exe"; 
 				NewSoftKey.Close(); 
@@ -222,8 +222,8 @@ namespace CS_App_Simple01
 			NewSoftKey=Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\NewSoft\Presto! BizCard 6",false);
 			if	(NewSoftKey!=null)
 			{
-				String path =""; 
-				String exe_path="";
+				String path;
+				String exe_path;
 				path = (string) NewSoftKey.GetValue("Path"); 
 				exe_path= path + @"\SmBizcard.exe"; 
 				NewSoftKey.Close(); 
