@@ -84,52 +84,52 @@ namespace CS_App_Simple01
 	
 			//add MenuItem
 
-			Act.UI.Core.CommandBarControl newparent2;
+			Act.UI.Core.CommandBarControl parent;
 
 			
-			newparent2 = ActApp.Explorer.CommandBarCollection["Connected Menus"].ControlCollection[GetParentControlURN(urn)];
+			parent = ActApp.Explorer.CommandBarCollection["Connected Menus"].ControlCollection[GetParentControlURN(urn)];
 
-			CommandBarButton mybutton;
-			mybutton = new CommandBarButton(MenuText, MenuText, null, urn, null, null);
-			mybutton.DisplayStyle = CommandBarControl.ItemDisplayStyle.Text;
+			CommandBarButton menuButton;
+			menuButton = new CommandBarButton(MenuText, MenuText, null, urn, null, null);
+			menuButton.DisplayStyle = CommandBarControl.ItemDisplayStyle.Text;
 
 			// The command is registered under the same URN the menu and toolbar buttons carry, so
 			// both buttons run this handler. RemoveToolBarItem revokes it by that URN at logoff.
 			ActApp.RegisterCommand(urn,Handler, Act.UI.RegisterType.Named);
 			
-			newparent2.AddSubItem(mybutton);
+			parent.AddSubItem(menuButton);
 
 
 
 			//new toolbar 
 			System.Drawing.Icon icon;
 			Act.UI.Core.CommandBar toolbar;
-			Act.UI.Core.CommandBarButton menuButton;
+			Act.UI.Core.CommandBarButton toolBarButton;
 
 		
 
 			String path = (string)key.GetValue("InstallPath");
 			key.Close();
 
-			String str_biz;
+			String iconPath;
 			// The icon is picked by caption text. Only the exact caption "BizCard" gets
 			// SmBizcard.ico; any other caption gets BCRSet.ico.
 			if(MenuText=="BizCard")
 			{
-				str_biz = path + @"\SmBizcard.ico";
+				iconPath = path + @"\SmBizcard.ico";
 			}
 			else
 			{
-				str_biz = path + @"\BCRSet.ico";
+				iconPath = path + @"\BCRSet.ico";
 			}
 
 			// The Icon constructor throws if the file is not in the install folder. The menu item
 			// and command are already registered by then, but the toolbar button is not added.
-			icon = new System.Drawing.Icon(str_biz);
+			icon = new System.Drawing.Icon(iconPath);
 			toolbar = ActApp.Explorer.CommandBarCollection["Contact Detail Toolbar"];	
-			menuButton = new CommandBarButton(MenuText, MenuText, null, urn, icon);
+			toolBarButton = new CommandBarButton(MenuText, MenuText, null, urn, icon);
 
-			toolbar.ControlCollection.Add(menuButton);
+			toolbar.ControlCollection.Add(toolBarButton);
 	
 		}
 
@@ -148,13 +148,13 @@ namespace CS_App_Simple01
 
 		private void RemoveMenuItem(string urn)
 		{
-			Act.UI.Core.CommandBarControl oldmenuitem2;
-			Act.UI.Core.CommandBarControl newparent2;
+			Act.UI.Core.CommandBarControl oldmenuitem;
+			Act.UI.Core.CommandBarControl parent;
 			
-			oldmenuitem2 = ActApp.Explorer.CommandBarCollection["Connected Menus"].ControlCollection[urn];
-			newparent2 = ActApp.Explorer.CommandBarCollection["Connected Menus"].ControlCollection[GetParentControlURN(urn)];
+			oldmenuitem = ActApp.Explorer.CommandBarCollection["Connected Menus"].ControlCollection[urn];
+			parent = ActApp.Explorer.CommandBarCollection["Connected Menus"].ControlCollection[GetParentControlURN(urn)];
 
-			newparent2.RemoveSubItem(oldmenuitem2);}
+			parent.RemoveSubItem(oldmenuitem);}
 
 			private void RemoveToolBarItem(String urn)
 			{
