@@ -245,9 +245,8 @@ namespace CS_App_Simple01
 				CloseHandle(cpi.hThread);
 			
 			}
-						
-			#endregion
 		}
+		#endregion
 
 	
 		[DllImport("User32.dll")]
