@@ -195,6 +195,7 @@ namespace CS_App_Simple01
 				// CreateProcess fills them.
 				csi= default(STARTUPINFO);
 				cpi=default(PROCESS_INFORMATION);
+				csi.cb=Marshal.SizeOf(csi);
 
 				if(CreateProcess(null,new StringBuilder(lpcmdline),null,null,false,0,null,null,ref csi,ref cpi) ==false)
 				{
@@ -233,6 +234,7 @@ namespace CS_App_Simple01
 				PROCESS_INFORMATION cpi ;
 				csi= default(STARTUPINFO);
 				cpi=default(PROCESS_INFORMATION);
+				csi.cb=Marshal.SizeOf(csi);
 				if(CreateProcess(null,new StringBuilder(lpcmdline),null,null,false,0,null,null,ref csi,ref cpi) ==false)
 				{
 					throw new Exception("调用失败");
