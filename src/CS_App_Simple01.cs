@@ -54,6 +54,7 @@ namespace CS_App_Simple01
 		{
 			RemoveToolBarItem("act-ui://com.act/application/menu/tools/Test");
 			RemoveToolBarItem("act-ui://com.act/application/menu/tools/Test1");
+			ActApp.ActFramework.Database.BeforeDatabaseLock -=new Act.Framework.Database.DatabaseLockHandler(this.BeforeDatabaseLock);
 		}
 		
 		public void BeforeDatabaseLock(object obj, Act.Framework.Database.DatabaseLockInformation LockInfo)
